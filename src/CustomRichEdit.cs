@@ -27,7 +27,7 @@ namespace NewConceptEnglish
         /// <param name="hwnd"></param>
         /// <returns></returns>
         [DllImport("User32.dll", CharSet = CharSet.Auto)]
-        private static extern int GetDC(int hwnd);
+        private static extern IntPtr GetDC(IntPtr hwnd);
 
         /// <summary>
         /// 取得设备上下文
@@ -36,7 +36,7 @@ namespace NewConceptEnglish
         /// <param name="hdc"></param>
         /// <returns></returns>
         [DllImport("User32.dll", CharSet = CharSet.Auto)]
-        private static extern int ReleaseDC(int hwnd, int hdc);
+        private static extern int ReleaseDC(IntPtr hwnd, IntPtr hdc);
 
         /// <summary>
         /// 把图片进行拉伸，扩大或缩小之后，绘制在指定区域中。
@@ -55,7 +55,7 @@ namespace NewConceptEnglish
         /// <returns>TRUE 为成功，FALSE 为失败。</returns>
         [DllImport("Msimg32.dll", CharSet = CharSet.Auto)]
         private static extern bool TransparentBlt(IntPtr hdcDest, int nXOriginDest, int nYOriginDest,
-            int nWidthDest, int hHeightDest, int hdcSrc, int nXOriginSrc, int nYOriginSrc, int nWidthSrc,
+            int nWidthDest, int hHeightDest, IntPtr hdcSrc, int nXOriginSrc, int nYOriginSrc, int nWidthSrc,
             int nHeightSrc, UInt32 crTransparent);
         	
         /**
@@ -69,7 +69,7 @@ namespace NewConceptEnglish
 
             if (m.Msg == WM_PAINT)
             {
-                int winDC = GetDC((int)m.HWnd);
+                IntPtr winDC = GetDC(m.HWnd);
 
                 // Inset by one pixel on each side, with the width reduced by 2, so the band stays
                 // inside the control's edge.
@@ -101,14 +101,14 @@ namespace NewConceptEnglish
                     bmpG.ReleaseHdc();
 
                     //用图片替换窗口的图形
-                    Graphics graph = Graphics.FromHdc((IntPtr)winDC);
+                    Graphics graph = Graphics.FromHdc(winDC);
                     // The finished band is drawn in one step, so the plain text is never seen
                     // without its highlight.
                     graph.DrawImage(bitmap, rect.Left, rect.Top);
                 }
 
                 //释放
-                ReleaseDC((int)m.HWnd, winDC);
+                ReleaseDC(m.HWnd, winDC);
             }
         }
 
