@@ -484,12 +484,12 @@ namespace NewConceptEnglish
 					}
 					
 					// nEnd stays 0 only for the last line, which runs to the end of the audio.
-					if(nEnd == 0 && nPosTime > nBegin)
+					if(nEnd == 0 && nPosTime >= nBegin)
 					{
 						nIndex = i;
 						break;
 					}
-					else if(nPosTime > nBegin && nPosTime < nEnd)
+					else if(nPosTime >= nBegin && nPosTime < nEnd)
 					{
 						nIndex = i;
 						break;
