@@ -36,6 +36,8 @@ namespace NewConceptEnglish
         private DetailDAL m_detailDAL = new DetailDAL();
         private ixdanoData m_data = new ixdanoData();
         private FileSystemWatcher m_audioWatcher;
+        // 原文标签页当前的页面：原文页或音频下载页
+        private Form m_studyPage;
         // 册号和课号，与 comboBoxBook、listBoxLessons 的项一一对应
         private ArrayList m_books = new ArrayList();
         private ArrayList m_lessons = new ArrayList();
@@ -55,8 +57,8 @@ namespace NewConceptEnglish
             m_downloadAudio.DownloadAudioComplete += new DownloadAudioCompleteHander(ShowLesson);
             m_downloadVideo.DownloadVideoComplete += new DownloadVideo.DownloadVideoCompleteHander(ShowLesson);
 
-            // 迅雷把下载中的文件保存为 <文件>.td，下载完成后改名为 <文件>
-            m_audioWatcher = new FileSystemWatcher(PublicUrl.strMp3Path, "*.td");
+            // 迅雷把下载中的文件保存为 <文件>.td，下载完成后改名为 <文件>；GetFullPath 换成本机的路径分隔符
+            m_audioWatcher = new FileSystemWatcher(Path.GetFullPath(PublicUrl.strMp3Path), "*.td");
             m_audioWatcher.SynchronizingObject = this;
             m_audioWatcher.Created += delegate(object sender, FileSystemEventArgs e) { m_downloadAudio.OnCreateFile(e.Name); };
             m_audioWatcher.Renamed += delegate(object sender, RenamedEventArgs e) { m_downloadAudio.OnRenamedFile(e.Name); };
@@ -71,16 +73,15 @@ namespace NewConceptEnglish
                 }
             }
 
-            // 打开上次学习的课文，"book.lesson"，没有时打开第一课
+            // 打开上次学习的课文 "book.lesson"，没有时打开第一课
             string[] strParts = m_data.CurStudyLesson.Split('.');
-            int nLastBook = 0;
-            int nLastLesson = 0;
-            if (strParts.Length == 2 && int.TryParse(strParts[0], out nLastBook) && int.TryParse(strParts[1], out nLastLesson))
+            int nLastBook;
+            int nLastLesson;
+            if (strParts.Length != 2 || !int.TryParse(strParts[0], out nLastBook) || !int.TryParse(strParts[1], out nLastLesson)
+                || !m_books.Contains(nLastBook))
             {
-                if (!m_books.Contains(nLastBook))
-                {
-                    nLastBook = 0;
-                }
+                nLastBook = 0;
+                nLastLesson = 0;
             }
             if (m_books.Count > 0)
             {
@@ -134,6 +135,7 @@ namespace NewConceptEnglish
             this.tabControl1.SelectedIndex = 0;
             this.tabControl1.Size = new Size(724, 588);
             this.tabControl1.TabIndex = 2;
+            this.tabControl1.SelectedIndexChanged += new EventHandler(this.tabControl1_SelectedIndexChanged);
             // 
             // tabPageOriginal
             // 
@@ -177,7 +179,18 @@ namespace NewConceptEnglish
             page.TopLevel = false;
             page.Dock = DockStyle.Fill;
             tabPage.Controls.Add(page);
-            page.Show();
+        }
+
+        // 只显示选中的标签页里的页面。Mono 隐藏标签页时不通知其中的窗口，所以直接隐藏它们，
+        // 让原文页暂停播放、翻译页卸下鼠标钩子
+        private void ShowPages()
+        {
+            TabPage selected = tabControl1.SelectedTab;
+            m_originalContext.Visible = selected == tabPageOriginal && m_studyPage == m_originalContext;
+            m_downloadAudio.Visible = selected == tabPageOriginal && m_studyPage == m_downloadAudio;
+            m_translationPage.Visible = selected == tabPageTranslation;
+            m_detailPage.Visible = selected == tabPageDetail;
+            m_downloadVideo.Visible = selected == tabPageVideo;
         }
 
         // 一册的课号，按课号排序
@@ -228,16 +241,15 @@ namespace NewConceptEnglish
             string strLrc = PublicUrl.strMp3Path + Path.GetFileNameWithoutExtension(info.strAudioName) + ".lrc";
             if (File.Exists(strMp3) && File.Exists(strLrc))
             {
-                m_downloadAudio.Hide();
-                m_originalContext.Show();
+                m_studyPage = m_originalContext;
                 m_originalContext.SetFile(info.strAudioName);
             }
             else
             {
-                m_originalContext.Hide();
+                m_studyPage = m_downloadAudio;
                 m_downloadAudio.SetDownloadAudio(info);
-                m_downloadAudio.Show();
             }
+            ShowPages();
 
             string strContext = m_contextDAL.GetOriginalContext(strKey);
             if (File.Exists(strContext))
@@ -251,6 +263,11 @@ namespace NewConceptEnglish
             }
 
             m_downloadVideo.SetDownloadVideo(info);
+        }
+
+        private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            ShowPages();
         }
 
         private void comboBoxBook_SelectedIndexChanged(object sender, EventArgs e)

@@ -23,7 +23,8 @@ namespace NewConceptEnglish.Tests
         [Fact]
         public void LessonTextFollowsTheAudio()
         {
-            OriginalContext page = StartMainFrame().m_originalContext;
+            MainFrame frame = StartMainFrame();
+            OriginalContext page = frame.m_originalContext;
             RichTextBox text = Get<RichTextBox>(page, "richTextBox1");
 
             Assert.Equal(4, text.Lines.Length - 1);
@@ -46,6 +47,10 @@ namespace NewConceptEnglish.Tests
             Pump(300);
             Assert.True(nHeld > 0);
             Assert.Equal(nHeld, Music.Position);
+
+            Get<Button>(page, "buttonPlayAndPause").PerformClick();
+            frame.tabControl1.SelectedIndex = 1;
+            Assert.Equal(SndStatus.Paused, Music.Status);
         }
 
         [Fact]

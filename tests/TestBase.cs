@@ -20,6 +20,7 @@ namespace NewConceptEnglish.Tests
         protected readonly string Folder;
         protected readonly string AppData;
         private MainFrame m_frame;
+        private Exception m_threadException;
 
         protected TestBase()
         {
@@ -33,6 +34,13 @@ namespace NewConceptEnglish.Tests
             Environment.SetEnvironmentVariable("BROWSER_LOG", null);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(RepoRoot, "stubs", "registry"));
             Directory.SetCurrentDirectory(Folder);
+            Application.ThreadException += OnThreadException;
+        }
+
+        // An exception in a window's message handling, which would end the program.
+        private void OnThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            m_threadException = e.Exception;
         }
 
         /// <summary>
@@ -54,6 +62,8 @@ namespace NewConceptEnglish.Tests
                 Pump(100);
             }
             Directory.SetCurrentDirectory(RepoRoot);
+            Application.ThreadException -= OnThreadException;
+            Assert.Null(m_threadException);
         }
 
         protected string Mp3Path(string strFile)

@@ -83,6 +83,21 @@ int PostMessage(void *hwnd, int msg, int wParam, int lParam)
     return 0;
 }
 
+/* Mono sends its own WM_MOUSE_ENTER (0x401) to the translation page, which reads it as the hook's
+ * right-button message and asks where its browser is: no window rectangle is known here. */
+typedef struct { int left, top, right, bottom; } RECT;
+typedef struct { int x, y; } POINT;
+
+int GetWindowRect(int hwnd, RECT *rc)
+{
+    return 0;
+}
+
+int PtInRect(const RECT *rc, POINT pt)
+{
+    return pt.x >= rc->left && pt.x < rc->right && pt.y >= rc->top && pt.y < rc->bottom;
+}
+
 /* The mouse hook installs nothing. */
 void *SetMouseHookEx(void *hwndCallback)
 {
