@@ -230,9 +230,11 @@ namespace NewConceptEnglish
 				return;
 			}
 
-			// Clear first, because OpenFile only appends. Stop before Close so the timers are
+			// Clear first, because OpenFile only appends, and drop the previous lesson's line so
+			// that SetTaskbarPos selects one of this lesson. Stop before Close so the timers are
 			// halted before the player is released.
 			richTextBox1.Clear();
+			richTextBox1.SetSelectLine(null);
 			Stop();
 			Music.Close();
 

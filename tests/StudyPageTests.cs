@@ -51,6 +51,9 @@ namespace NewConceptEnglish.Tests
             Get<Button>(page, "buttonPlayAndPause").PerformClick();
             frame.tabControl1.SelectedIndex = 1;
             Assert.Equal(SndStatus.Paused, Music.Status);
+
+            frame.listBoxLessons.SelectedIndex = 1;
+            Assert.Equal("Lesson 2  My New Bicycle", SelectedText(page));
         }
 
         [Fact]
