@@ -96,10 +96,9 @@ namespace Veldeno.SimpleRec
         public void Seek(int nPosition)
         {
             bool bWorking = m_status == SndStatus.Working;
-            Hold(m_status, Math.Max(0, Math.Min(m_nDuration, nPosition)));
+            Hold(bWorking ? SndStatus.Paused : m_status, Math.Max(0, Math.Min(m_nDuration, nPosition)));
             if (bWorking)
             {
-                m_status = SndStatus.Paused;
                 Start();
             }
         }
