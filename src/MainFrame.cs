@@ -251,16 +251,8 @@ namespace NewConceptEnglish
             }
             ShowPages();
 
-            string strContext = m_contextDAL.GetOriginalContext(strKey);
-            if (File.Exists(strContext))
-            {
-                m_translationPage.SetPathName(strContext);
-            }
-            string strDetail = m_detailDAL.GetOriginalDetail(strKey);
-            if (File.Exists(strDetail))
-            {
-                m_detailPage.SetPathName(strDetail);
-            }
+            m_translationPage.SetPathName(m_contextDAL.GetOriginalContext(strKey));
+            m_detailPage.SetPathName(m_detailDAL.GetOriginalDetail(strKey));
 
             m_downloadVideo.SetDownloadVideo(info);
         }

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using NewConceptEnglish.Common;
@@ -17,14 +18,13 @@ namespace NewConceptEnglish.Tests
             Assert.Contains("lesson3  The Rainy Morning", Get<Label>(frame.m_downloadAudio, "labelTitle").Text);
             Assert.Contains("lesson3  The Rainy Morning", Get<Label>(frame.m_downloadVideo, "label4").Text);
 
-            File.WriteAllText(Mp3Path("book1.cab.td"), "");
+            File.Copy(Path.Combine(RepoRoot, "tests", "data", "book1.cab"), Mp3Path("book1.cab.td"));
             Assert.True(WaitFor(() => Get<Panel>(frame.m_downloadAudio, "panelDownloading").Visible, 3000));
-            File.Delete(Mp3Path("book1.cab.td"));
-            File.Copy(Path.Combine(RepoRoot, "tests", "data", "book1.cab"), Mp3Path("book1.cab"));
-            frame.m_downloadAudio.OnRenamedFile("book1.cab");
+            // The download engine, another program, renames the finished file.
+            Process.Start("mv", "\"" + Mp3Path("book1.cab.td") + "\" \"" + Mp3Path("book1.cab") + "\"").WaitForExit();
 
+            Assert.True(WaitFor(() => frame.m_originalContext.Visible, 3000));
             Assert.True(File.Exists(Mp3Path("1-3.mp3")));
-            Assert.True(frame.m_originalContext.Visible);
             Assert.Contains("Lucy forgot her umbrella.", Get<RichTextBox>(frame.m_originalContext, "richTextBox1").Text);
         }
 

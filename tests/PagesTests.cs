@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using Xunit;
 
@@ -35,6 +39,66 @@ namespace NewConceptEnglish.Tests
             Assert.Single(details);
             Assert.Equal(Blob("SELECT lesson_context FROM lesson WHERE lesson_index=@Key", "1.1"), File.ReadAllBytes(contexts[0]));
             Assert.Equal(Blob("SELECT lesson_detail FROM lesson_detail WHERE lesson_index=@Key", "1.1"), File.ReadAllBytes(details[0]));
+        }
+
+        /// <summary>
+        /// Mono's WebBrowser has no engine here and keeps no address: this stands between the page's
+        /// WebBrowser and Mono's engine and records the addresses that the page is sent to.
+        /// </summary>
+        private class NavigationRecorder : RealProxy
+        {
+            private readonly object m_target;
+            private readonly List<string> m_urls;
+
+            private NavigationRecorder(System.Type type, object target, List<string> urls) : base(type)
+            {
+                m_target = target;
+                m_urls = urls;
+            }
+
+            public static List<string> Attach(WebBrowser browser)
+            {
+                FieldInfo host = typeof(WebBrowserBase).GetField("webHost", BindingFlags.Instance | BindingFlags.NonPublic);
+                List<string> urls = new List<string>();
+                host.SetValue(browser, new NavigationRecorder(host.FieldType, host.GetValue(browser), urls).GetTransparentProxy());
+                return urls;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                if (call.MethodName == "Go")
+                {
+                    m_urls.Add((string)call.Args[0]);
+                }
+                object ret = call.MethodBase.Invoke(m_target, call.Args);
+                if (call.MethodName == "get_Navigation")
+                {
+                    ret = new NavigationRecorder(((MethodInfo)call.MethodBase).ReturnType, ret, m_urls).GetTransparentProxy();
+                }
+                return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void LessonWithoutTranslationShowsNoOtherLessonsDocument()
+        {
+            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + Path.Combine(Folder, "res", "db", "context.db")))
+            {
+                conn.Open();
+                new SQLiteCommand("DELETE FROM lesson WHERE lesson_index='1.2'; DELETE FROM lesson_detail WHERE lesson_index='1.2';", conn).ExecuteNonQuery();
+            }
+            MainFrame frame = StartMainFrame();
+            List<string> contexts = NavigationRecorder.Attach(Get<WebBrowser>(frame.m_translationPage, "webBrowser1"));
+            List<string> details = NavigationRecorder.Attach(Get<WebBrowser>(frame.m_detailPage, "webBrowser1"));
+
+            frame.listBoxLessons.SelectedIndex = 1;
+
+            Assert.Single(contexts);
+            Assert.Single(details);
+            Assert.StartsWith(Path.Combine(AppData, "ixdano", "tmpdata"), contexts[0].Replace('\\', '/'));
+            Assert.False(File.Exists(contexts[0]));
+            Assert.False(File.Exists(details[0]));
         }
 
         [Fact]
