@@ -276,7 +276,7 @@ namespace NewConceptEnglish
 			{
 				// A read error is swallowed below, leaving LrcList with only the lines parsed so
 				// far.
-				streamRead = File.Open(_strFile, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+				streamRead = File.Open(_strFile, FileMode.Open, FileAccess.Read);
 				sr = new StreamReader(streamRead, 
 					System.Text.Encoding.GetEncoding("utf-8"));
         
@@ -539,7 +539,8 @@ namespace NewConceptEnglish
 			// 测试
 			string strM = strTime.Substring(1, 2);
 			string strS = strTime.Substring(4, 2);
-			string strCS = strTime.Substring(7, 2);
+			// A tag without centiseconds, such as [01:02], counts as .00.
+			string strCS = strTime.Length > 8 ? strTime.Substring(7, 2) : "";
 
 			int nTmp = 0;
 

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using NewConceptEnglish.Common;
@@ -74,7 +75,17 @@ namespace NewConceptEnglish.Tests
         public void LrcLinesSkipTagsAndTakeTheFirstOfSeveralTimes()
         {
             File.WriteAllText(Mp3Path("1-1.lrc"), "[ti:Tags]\n[ar:x]\n[00:01.00][00:04.00]Twice\n[00:02.00]\n[00:02.50]Last\n");
-            OriginalContext page = StartMainFrame().m_originalContext;
+            // Read-only even for root, as on read-only media.
+            Process.Start("chattr", "+i " + Mp3Path("1-1.lrc")).WaitForExit();
+            OriginalContext page;
+            try
+            {
+                page = StartMainFrame().m_originalContext;
+            }
+            finally
+            {
+                Process.Start("chattr", "-i " + Mp3Path("1-1.lrc")).WaitForExit();
+            }
 
             ArrayList lines = Get<ArrayList>(page, "LrcList");
             Assert.Equal(2, lines.Count);
@@ -86,7 +97,7 @@ namespace NewConceptEnglish.Tests
         [Fact]
         public void LineBeforeTheFirstTimeIsTheFirstAndAfterTheLastIsTheLast()
         {
-            File.WriteAllText(Mp3Path("1-1.lrc"), "[00:01.00]One\n[00:02.00]Two\n[00:03.00]Three\n");
+            File.WriteAllText(Mp3Path("1-1.lrc"), "[00:01.00]One\n[00:02]Two\n[00:03.00]Three\n");
             OriginalContext page = StartMainFrame().m_originalContext;
             TrackBar trackBar = Get<TrackBar>(page, "trackBar1");
 
