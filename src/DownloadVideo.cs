@@ -260,8 +260,8 @@ namespace NewConceptEnglish
                                                        ref ldRecvFileSize);
             if (0 == ntest)
             {
-                // Status 11 is treated as finished. The timer stops before CloseThunder resets
-                // lTaskId to -1, so no later tick queries a dead task.
+                // Status 11 is treated as finished and 12 as failed. The timer stops before
+                // CloseThunder resets lTaskId to -1, so no later tick queries a dead task.
                 if (11 == llStatus)
                 {
                     timerDownloading.Stop();
@@ -272,6 +272,13 @@ namespace NewConceptEnglish
                         DownloadVideoComplete();
                     }
 
+                    panelDownload.Visible = true;
+                    panelDownloading.Visible = false;
+                }
+                else if (12 == llStatus)
+                {
+                    timerDownloading.Stop();
+                    CloseThunder();
                     panelDownload.Visible = true;
                     panelDownloading.Visible = false;
                 }

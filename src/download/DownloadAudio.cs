@@ -297,6 +297,14 @@ namespace NewConceptEnglish.download
                         panelDownloading.Visible = false;
                     }
                 }
+                else if (12 == nState)
+                {
+                    // 下载失败
+                    timerDownloading.Stop();
+                    CloseThunder();
+                    panelDownload.Visible = true;
+                    panelDownloading.Visible = false;
+                }
                 if (0 != dTotal)
                 {
                     double dProcess = dDownloaded / dTotal;
