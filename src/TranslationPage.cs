@@ -123,7 +123,7 @@ namespace NewConceptEnglish
 				// 判断鼠标当前位置的窗口
 
 				KeyboardHook.Win32API.RECT rc = new KeyboardHook.Win32API.RECT();
-				KeyboardHook.Win32API.GetWindowRect((int)this.webBrowser1.Handle, ref  rc);
+				KeyboardHook.Win32API.GetWindowRect(this.webBrowser1.Handle, ref  rc);
 
 				System.Drawing.Point pt = new Point();
 				pt.X = (int)m.WParam;
@@ -156,8 +156,8 @@ namespace NewConceptEnglish
 		private string GetSelectText()
 		{
 			string strText = "";
-			IHTMLDocument2 doc = (IHTMLDocument2)this.webBrowser1.Document.DomDocument;
-			// DomDocument is null until a page has loaded.
+			IHTMLDocument2 doc = (IHTMLDocument2)this.webBrowser1.Document?.DomDocument;
+			// Document and DomDocument are null until a page has loaded.
 			if(doc != null)
 			{
 				IHTMLTxtRange range = (IHTMLTxtRange)doc.selection.createRange();

@@ -127,11 +127,10 @@ namespace KeyboardHook
         /// <summary>
         /// 路取鼠标当前位置指针
         /// </summary>
-        /// <param name="xPoint">鼠标x坐标</param>
-        /// <param name="yPoint">鼠标y坐标</param>
+        /// <param name="Point">鼠标坐标</param>
         /// <returns></returns>
         [DllImport("user32.dll ")]
-        public static extern int WindowFromPoint(int xPoint,int yPoint);
+        public static extern IntPtr WindowFromPoint(POINT Point);
         /// <summary>
         /// 获取指定窗体的父窗口句柄
         /// </summary>
@@ -156,7 +155,7 @@ namespace KeyboardHook
         /// <param name="rc">窗口大小信息</param>
         /// <returns></returns>
         [DllImport("user32.dll")]
-        public static extern int GetWindowRect(int hwnd, ref RECT rc);
+        public static extern int GetWindowRect(IntPtr hwnd, ref RECT rc);
 
         /// <summary>
         /// 指定点是否在区域内

@@ -88,7 +88,7 @@ int PostMessage(void *hwnd, int msg, int wParam, int lParam)
 typedef struct { int left, top, right, bottom; } RECT;
 typedef struct { int x, y; } POINT;
 
-int GetWindowRect(int hwnd, RECT *rc)
+int GetWindowRect(void *hwnd, RECT *rc)
 {
     return 0;
 }
