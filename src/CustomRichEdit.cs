@@ -105,6 +105,12 @@ namespace NewConceptEnglish
                     // The finished band is drawn in one step, so the plain text is never seen
                     // without its highlight.
                     graph.DrawImage(bitmap, rect.Left, rect.Top);
+
+                    graph.Dispose();
+                    pen.Dispose();
+                    brush.Dispose();
+                    bmpG.Dispose();
+                    bitmap.Dispose();
                 }
 
                 //释放

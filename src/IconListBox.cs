@@ -85,7 +85,8 @@ namespace NewConceptEnglish
                     // of the icon area even when the item has no image.
                     RectangleF rec = new RectangleF(e.Bounds.Left + IconWidth, e.Bounds.Top + (ItemHeight - size.Height) / 2,
                         e.Bounds.Width - IconWidth, size.Height);
-                    g.DrawString(tam.Text, e.Font, new SolidBrush(e.ForeColor), rec, sf);
+                    using (SolidBrush brush = new SolidBrush(e.ForeColor))
+                        g.DrawString(tam.Text, e.Font, brush, rec, sf);
                 }
                 else
                 {
@@ -93,12 +94,17 @@ namespace NewConceptEnglish
                     if (size.Width > e.Bounds.Width) tam.ShowTip = true;
                     RectangleF rec = new RectangleF(e.Bounds.Left, e.Bounds.Top + (ItemHeight - size.Height) / 2,
                         e.Bounds.Width, size.Height);
-                    g.DrawString(tam.Text, e.Font, new SolidBrush(e.ForeColor), rec, sf);
+                    using (SolidBrush brush = new SolidBrush(e.ForeColor))
+                        g.DrawString(tam.Text, e.Font, brush, rec, sf);
                 }
             }
             catch
             {
                 return;
+            }
+            finally
+            {
+                sf.Dispose();
             }
         }
 
