@@ -48,7 +48,8 @@ namespace NewConceptEnglish
             try
             {
                 // The padded string serves as the output buffer of GetShortPathName, so it must
-                // hold 255 characters before the call.
+                // hold 255 blank characters before each call.
+                ShortPathName = "";
                 ShortPathName = ShortPathName.PadLeft(255, Convert.ToChar(" "));
                 StrTemp = StrTemp.PadLeft(127, Convert.ToChar(" "));
                 GetShortPathName(FilePath, ShortPathName, ShortPathName.Length);
@@ -229,6 +230,7 @@ namespace NewConceptEnglish
             {
                 StrTemp = "";
                 StrTemp = StrTemp.PadLeft(128, Convert.ToChar(" "));
+                mciSendString("close all", StrTemp, StrTemp.Length, 0);
                 mciSendString("open new type waveaudio alias song", StrTemp, StrTemp.Length, 0);
                 //以毫秒为单位，设置位移频率及bit率
                 mciSendString("set song time format milliseconds bitspersample 8 samplespersec 11025", StrTemp, 1024, 0);
