@@ -80,6 +80,7 @@ namespace NewConceptEnglish
                 {
                     strThunderPath = objValue.ToString();
                 }
+                rkey.Close();
             }
 
             if (strThunderPath.Length == 0)
@@ -92,6 +93,7 @@ namespace NewConceptEnglish
                     {
                         strThunderPath = objValue.ToString();
                     }
+                    rkey2.Close();
                 }
             }
 
@@ -126,6 +128,7 @@ namespace NewConceptEnglish
                 {
                     strThunderPath = objValue.ToString();
                 }
+                rkey.Close();
             }
 
             if (strThunderPath.Length == 0)
@@ -138,6 +141,7 @@ namespace NewConceptEnglish
                     {
                         strThunderPath = objValue.ToString();
                     }
+                    rkey2.Close();
                 }
             }
 

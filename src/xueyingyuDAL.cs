@@ -86,6 +86,7 @@ namespace NewConceptEnglish
                 {
                     strRet = reader.GetString(0);
                 }
+                reader.Close();
             }
             catch (SQLiteException ex)
             {

@@ -23,6 +23,7 @@ namespace NewConceptEnglish.Common
             // The default value of the http open command, for example "\"C:\path\browser.exe\" --
             // \"%1\"".
             string cmd = rk.GetValue("").ToString();
+            rk.Close();
 
             //匹配出浏览器路径
             Regex re = new Regex("\"([^\"]+)\"");
@@ -118,9 +119,7 @@ namespace NewConceptEnglish.Common
         {
             string myfilepath = Application.ExecutablePath;
             string myfilename = Path.GetFileName(myfilepath);
-            string strRun = System.IO.Directory.GetCurrentDirectory();
-            // Built from the current directory, so this finds the executable only when the working
-            // directory is the program's folder.
+            string strRun = Path.GetDirectoryName(myfilepath);
             strRun = string.Format("{0:s}\\{1:s}",strRun,myfilename);
             FileVersionInfo myfileversion = FileVersionInfo.GetVersionInfo(strRun);
             return myfileversion.FileVersion;
