@@ -96,8 +96,7 @@ namespace NewConceptEnglish
                     label4.Text = str;
                 }
 
-                string str1 = "由于下载的视频文件较大，需要使用迅雷进行下载。";
-                label1.Text = str1;
+                label1.Text = "由于下载的视频文件较大，需要使用迅雷进行下载。";
 
                 //判断是否安装了迅雷
                 ThunderHelper thunder = new ThunderHelper(); 
@@ -179,14 +178,14 @@ namespace NewConceptEnglish
 
             // Any nonzero start value sends the code into the fresh-download branch below when no
             // .td file exists.
-            int ntest = 268435456;
+            int nRet = 268435456;
             string strTdName = filename + ".td";
             if (File.Exists(strTdName)) //.td是未完成的下载记录文件
             {
-                ntest = ThunderHelper2.XLContinueTaskFromTdFile(strTdName, ref lTaskId);
+                nRet = ThunderHelper2.XLContinueTaskFromTdFile(strTdName, ref lTaskId);
                 // A nonzero result means resuming failed. The leftover .td and .td.cfg files are
-                // removed so the fresh download starts clean, and ntest stays nonzero.
-                if (0 != ntest) //继续下载
+                // removed so the fresh download starts clean, and nRet stays nonzero.
+                if (0 != nRet) //继续下载
                 {
                     File.Delete(strTdName);
                     string strConfig = strTdName + ".cfg";
@@ -197,12 +196,12 @@ namespace NewConceptEnglish
 
 
             // Reached when there was no .td file or resuming failed.
-            if (0 != ntest)
+            if (0 != nRet)
             {
-                ntest = ThunderHelper2.XLURLDownloadToFile(filename, strxunlei,
+                nRet = ThunderHelper2.XLURLDownloadToFile(filename, strxunlei,
                                                            "http://www.ixdano.example",
                                                            ref lTaskId);
-                if (0 != ntest) //失败
+                if (0 != nRet) //失败
                 {
                     // The engine was started at the top of this click and no task exists yet, so
                     // it is shut down here.
@@ -256,9 +255,9 @@ namespace NewConceptEnglish
             double ldTotalFileSize = 0;
             double ldRecvFileSize = 0;
             int llStatus = -1;
-            int ntest = ThunderHelper2.XLQueryTaskInfo(lTaskId, ref llStatus, ref ldTotalFileSize,
+            int nRet = ThunderHelper2.XLQueryTaskInfo(lTaskId, ref llStatus, ref ldTotalFileSize,
                                                        ref ldRecvFileSize);
-            if (0 == ntest)
+            if (0 == nRet)
             {
                 // Status 11 is treated as finished and 12 as failed. The timer stops before
                 // CloseThunder resets lTaskId to -1, so no later tick queries a dead task.

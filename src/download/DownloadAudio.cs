@@ -25,12 +25,12 @@ namespace NewConceptEnglish.download
         private Panel panelDownload;
         private Label labelTitle;
         private Label label3;
-        private Button buttonDownloadThunker;
-        private Button buttonDownloadVideo;
+        private Button buttonDownloadThunder;
+        private Button buttonDownloadAudio;
         private Label label2;
         private Label label1;
         private Timer timerTest;
-        private Panel panelDownload2;
+        private Panel panelDownloadThunder;
         private WebBrowser webBrowser1;
         private Timer timerCheckThunder;
         private Label labelDownloadProcess;
@@ -57,15 +57,15 @@ namespace NewConceptEnglish.download
             }
         }
 
-        private void buttonDownloadThunker_Click(object sender, EventArgs e)
+        private void buttonDownloadThunder_Click(object sender, EventArgs e)
         {
 
         }
 
         /// <summary>
-        /// 点击视频下载按钮
+        /// 点击音频下载按钮
         /// </summary>
-        private void buttonDownloadVideo_Click(object sender, EventArgs e)
+        private void buttonDownloadAudio_Click(object sender, EventArgs e)
         {
             if (m_thunderAgent == null)
             {
@@ -115,12 +115,12 @@ namespace NewConceptEnglish.download
             }
             // 判断是不是已经有下载了一个部分的音频文件
             // 构造临时文件的名称
-            int rett = 268435456;
+            int nRet = 268435456;
             string strTargetTmpName = strPathFile + ".td";
             if (File.Exists(strTargetTmpName))
             {
-                rett = ThunderHelper2.XLContinueTaskFromTdFile(strTargetTmpName, ref this.lTaskId);
-                if (rett != 0)
+                nRet = ThunderHelper2.XLContinueTaskFromTdFile(strTargetTmpName, ref this.lTaskId);
+                if (nRet != 0)
                 {
                     File.Delete(strTargetTmpName);
                     string strCfgName = strTargetTmpName + ".cfg";
@@ -131,10 +131,10 @@ namespace NewConceptEnglish.download
                 }
 
             }
-            if (rett != 0)
+            if (nRet != 0)
             {
-                rett = ThunderHelper2.XLURLDownloadToFile(strPathFile, url, "http://www.lessons.example", ref this.lTaskId);
-                if (rett != 0)
+                nRet = ThunderHelper2.XLURLDownloadToFile(strPathFile, url, "http://www.lessons.example", ref this.lTaskId);
+                if (nRet != 0)
                 {
                     ThunderHelper2.XLUninitDownloadEngine();
                     return;
@@ -172,17 +172,16 @@ namespace NewConceptEnglish.download
                 // 初始化
                 string strTitle = string.Format("“{0:s}” 音频课程朗读需要下载后才可以正常播放！", m_videoInfo.strListBoxText);
                 labelTitle.Text = strTitle;
-                string strTmpText = "由于下载的音频文件较大，需要使用迅雷进行下载。";
-                label1.Text = strTmpText;
+                label1.Text = "由于下载的音频文件较大，需要使用迅雷进行下载。";
                 ThunderHelper agent = new ThunderHelper();
                 if (agent.IsHaveThunder())
                 {
                     // 如果有安装迅雷
                     panelDownload.Visible = true;
-                    panelDownload2.Visible = false;
+                    panelDownloadThunder.Visible = false;
                     // 显示“使用迅雷下载”
-                    buttonDownloadVideo.Visible = true;
-                    buttonDownloadThunker.Visible = false;
+                    buttonDownloadAudio.Visible = true;
+                    buttonDownloadThunder.Visible = false;
                     // 显示 "请不要修改下载音频的文件名和路径！"
                     label2.Visible = true;
                     label3.Visible = false;
@@ -191,9 +190,9 @@ namespace NewConceptEnglish.download
                 else
                 {
                     // 如果没有安装迅雷
-                    panelDownload2.Visible = true;
+                    panelDownloadThunder.Visible = true;
                     panelDownload.Visible = false;
-                    panelDownload2.Location = new Point(12, 12);
+                    panelDownloadThunder.Location = new Point(12, 12);
                     // 打开计时器
                     timerCheckThunder.Start();
                     webBrowser1.Navigate("http://www.lessons.example/thunder.html");
@@ -221,9 +220,8 @@ namespace NewConceptEnglish.download
         {
             panelDownload.Visible = true;
             panelDownloading.Visible = false;
-            string strOldPathFile = strNewFileName;
             string strMp3Path = PublicUrl.strMp3Path;
-            string strNextPathFile = strMp3Path + strOldPathFile;
+            string strNextPathFile = strMp3Path + strNewFileName;
             if (File.Exists(strNextPathFile))
             {
                 TCabinetFile cabinetFile = new TCabinetFile();
@@ -242,16 +240,16 @@ namespace NewConceptEnglish.download
         private void webBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
             // 显示课程编号
-            IHTMLDocument2 HTMLDocument = (IHTMLDocument2)webBrowser1.Document.DomDocument;
+            IHTMLDocument2 doc = (IHTMLDocument2)webBrowser1.Document.DomDocument;
             // 禁止滚动条
-            IHTMLBodyElement body = (IHTMLBodyElement)HTMLDocument.body;
+            IHTMLBodyElement body = (IHTMLBodyElement)doc.body;
             body.scroll = "no";
             // 填充课程编号
-            IHTMLDocument3 doc3 = (IHTMLDocument3)HTMLDocument;
-            IHTMLElement ie = (IHTMLElement)doc3.getElementById("lesson_id");
-            if (ie != null)
+            IHTMLDocument3 doc3 = (IHTMLDocument3)doc;
+            IHTMLElement element = doc3.getElementById("lesson_id");
+            if (element != null)
             {
-                ie.innerText = m_videoInfo.strListBoxText;
+                element.innerText = m_videoInfo.strListBoxText;
             }
         }
 
@@ -280,11 +278,10 @@ namespace NewConceptEnglish.download
                     string strFileName = strCurDownloadPathName;
                     CloseThunder();
                     string strMp3Path = PublicUrl.strMp3Path;
-                    string strNextPathFile = strFileName;
-                    if (File.Exists(strNextPathFile))
+                    if (File.Exists(strFileName))
                     {
                         TCabinetFile cabinetFile = new TCabinetFile();
-                        cabinetFile.Name = strNextPathFile;
+                        cabinetFile.Name = strFileName;
                         cabinetFile.OutputDirectory = strMp3Path;
                         cabinetFile.ExtractAll();
                         // 指示已经下载完成
@@ -336,18 +333,18 @@ namespace NewConceptEnglish.download
             this.panelDownload = new Panel();
             this.labelTitle = new Label();
             this.label3 = new Label();
-            this.buttonDownloadThunker = new Button();
-            this.buttonDownloadVideo = new Button();
+            this.buttonDownloadThunder = new Button();
+            this.buttonDownloadAudio = new Button();
             this.label2 = new Label();
             this.label1 = new Label();
             this.timerTest = new Timer(this.components);
-            this.panelDownload2 = new Panel();
+            this.panelDownloadThunder = new Panel();
             this.webBrowser1 = new WebBrowser();
             this.timerCheckThunder = new Timer(this.components);
             this.timerDownloading = new Timer(this.components);
             this.panelDownloading.SuspendLayout();
             this.panelDownload.SuspendLayout();
-            this.panelDownload2.SuspendLayout();
+            this.panelDownloadThunder.SuspendLayout();
             this.SuspendLayout();
             // 
             // panelDownloading
@@ -392,8 +389,8 @@ namespace NewConceptEnglish.download
             // 
             this.panelDownload.Controls.Add(this.labelTitle);
             this.panelDownload.Controls.Add(this.label3);
-            this.panelDownload.Controls.Add(this.buttonDownloadThunker);
-            this.panelDownload.Controls.Add(this.buttonDownloadVideo);
+            this.panelDownload.Controls.Add(this.buttonDownloadThunder);
+            this.panelDownload.Controls.Add(this.buttonDownloadAudio);
             this.panelDownload.Controls.Add(this.label2);
             this.panelDownload.Controls.Add(this.label1);
             this.panelDownload.Location = new Point(733, 349);
@@ -421,25 +418,25 @@ namespace NewConceptEnglish.download
             this.label3.TabIndex = 10;
             this.label3.Text = "您的电脑里没有安装迅雷软件，您需要安装后，再进行下载！";
             // 
-            // buttonDownloadThunker
+            // buttonDownloadThunder
             // 
-            this.buttonDownloadThunker.Location = new Point(6, 198);
-            this.buttonDownloadThunker.Name = "buttonDownloadThunker";
-            this.buttonDownloadThunker.Size = new Size(129, 39);
-            this.buttonDownloadThunker.TabIndex = 9;
-            this.buttonDownloadThunker.Text = "下载迅雷软件";
-            this.buttonDownloadThunker.UseVisualStyleBackColor = true;
-            this.buttonDownloadThunker.Click += new EventHandler(this.buttonDownloadThunker_Click);
+            this.buttonDownloadThunder.Location = new Point(6, 198);
+            this.buttonDownloadThunder.Name = "buttonDownloadThunder";
+            this.buttonDownloadThunder.Size = new Size(129, 39);
+            this.buttonDownloadThunder.TabIndex = 9;
+            this.buttonDownloadThunder.Text = "下载迅雷软件";
+            this.buttonDownloadThunder.UseVisualStyleBackColor = true;
+            this.buttonDownloadThunder.Click += new EventHandler(this.buttonDownloadThunder_Click);
             // 
-            // buttonDownloadVideo
+            // buttonDownloadAudio
             // 
-            this.buttonDownloadVideo.Location = new Point(6, 198);
-            this.buttonDownloadVideo.Name = "buttonDownloadVideo";
-            this.buttonDownloadVideo.Size = new Size(129, 39);
-            this.buttonDownloadVideo.TabIndex = 8;
-            this.buttonDownloadVideo.Text = "使用迅雷下载";
-            this.buttonDownloadVideo.UseVisualStyleBackColor = true;
-            this.buttonDownloadVideo.Click += new EventHandler(this.buttonDownloadVideo_Click);
+            this.buttonDownloadAudio.Location = new Point(6, 198);
+            this.buttonDownloadAudio.Name = "buttonDownloadAudio";
+            this.buttonDownloadAudio.Size = new Size(129, 39);
+            this.buttonDownloadAudio.TabIndex = 8;
+            this.buttonDownloadAudio.Text = "使用迅雷下载";
+            this.buttonDownloadAudio.UseVisualStyleBackColor = true;
+            this.buttonDownloadAudio.Click += new EventHandler(this.buttonDownloadAudio_Click);
             // 
             // label2
             // 
@@ -461,13 +458,13 @@ namespace NewConceptEnglish.download
             this.label1.TabIndex = 6;
             this.label1.Text = "由于下载的音频文件较大，需要使用迅雷进行下载。";
             // 
-            // panelDownload2
+            // panelDownloadThunder
             // 
-            this.panelDownload2.Controls.Add(this.webBrowser1);
-            this.panelDownload2.Location = new Point(12, 12);
-            this.panelDownload2.Name = "panelDownload2";
-            this.panelDownload2.Size = new Size(659, 492);
-            this.panelDownload2.TabIndex = 10;
+            this.panelDownloadThunder.Controls.Add(this.webBrowser1);
+            this.panelDownloadThunder.Location = new Point(12, 12);
+            this.panelDownloadThunder.Name = "panelDownloadThunder";
+            this.panelDownloadThunder.Size = new Size(659, 492);
+            this.panelDownloadThunder.TabIndex = 10;
             // 
             // webBrowser1
             // 
@@ -494,7 +491,7 @@ namespace NewConceptEnglish.download
             this.AutoScaleDimensions = new SizeF(6F, 12F);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(1324, 520);
-            this.Controls.Add(this.panelDownload2);
+            this.Controls.Add(this.panelDownloadThunder);
             this.Controls.Add(this.panelDownloading);
             this.Controls.Add(this.panelDownload);
             this.FormBorderStyle = FormBorderStyle.None;
@@ -505,7 +502,7 @@ namespace NewConceptEnglish.download
             this.panelDownloading.PerformLayout();
             this.panelDownload.ResumeLayout(false);
             this.panelDownload.PerformLayout();
-            this.panelDownload2.ResumeLayout(false);
+            this.panelDownloadThunder.ResumeLayout(false);
             this.ResumeLayout(false);
         }
     }
