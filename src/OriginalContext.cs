@@ -249,10 +249,9 @@ namespace NewConceptEnglish
 			int s = (nLength - (h * 3600 + m * 60));
 			labelTime2.Text = String.Format("{0:D2}:{1:D2}",m, s);
 
-			int nRange = Music.Length;
 			// The track bar moves in 200 ms steps, five per second. For example, 90 s gives a
 			// range of 0 to 450, and 450 * 200 = 90000 ms.
-			trackBar1.SetRange(0, nRange * 5);
+			trackBar1.SetRange(0, nLength * 5);
 			SetTaskbarPos();
 			UpdateUI();
 		}
@@ -412,8 +411,7 @@ namespace NewConceptEnglish
 			// 时钟和进度条
 			try
 			{
-				int nPosition = Music.Position;
-                trackBar1.Value = nPosition / 200;
+                trackBar1.Value = Music.Position / 200;
 			}
 			catch(Exception)
 			{
@@ -466,7 +464,7 @@ namespace NewConceptEnglish
 			int nEnd = 0;
 			for(int i = 0; i < LrcList.Count; i++)
 			{
-				obj = (object)LrcList[i];
+				obj = LrcList[i];
 				if(obj != null)
 				{
 					nBegin = 0;
@@ -499,8 +497,7 @@ namespace NewConceptEnglish
 				}
 			}
 
-			string debugStr = string.Format("nIndex = {0:D}  nCurrentIndex = {1:D}", nIndex, nCurrentIndex);
-			System.Diagnostics.Trace.WriteLine(debugStr);
+			System.Diagnostics.Trace.WriteLine(string.Format("nIndex = {0:D}  nCurrentIndex = {1:D}", nIndex, nCurrentIndex));
 			if(nCurrentIndex < 0)
 			{
 				nCurrentIndex = 0;
@@ -518,10 +515,6 @@ namespace NewConceptEnglish
 			// Scroll only when the line changes, so the view is not reset every 60 ms.
 			if(nCurrentIndex != nIndex)
 			{
-				if(nIndex == 24)
-				{
-					richTextBox1.SetSelectLine((Lrc)LrcList[nIndex]);
-				}
 				richTextBox1.SetSelectLine((Lrc)LrcList[nIndex]);
 				AutoScrollx();
 			}
@@ -536,7 +529,6 @@ namespace NewConceptEnglish
 			Lrc lrcObj = (Lrc)obj;
 			string strTime = lrcObj.sTime;
 			int nRetTime = 0;
-			// 测试
 			string strM = strTime.Substring(1, 2);
 			string strS = strTime.Substring(4, 2);
 			// A tag without centiseconds, such as [01:02], counts as .00.
@@ -560,7 +552,7 @@ namespace NewConceptEnglish
 
 		private void AutoScrollx()
 		{
-			int nScrool = GetScrollPos(richTextBox1.Handle, SB_VERT);
+			int nScroll = GetScrollPos(richTextBox1.Handle, SB_VERT);
 			int nLineHeight = richTextBox1.GetCurrentLineHeight();
             
 			int nCurrentHeight = richTextBox1.GetCurrent() + nLineHeight;
@@ -569,7 +561,7 @@ namespace NewConceptEnglish
 			// When it is above the view, the box scrolls to the start.
 			if(nCurrentHeight > richTextBox1.Height)
 			{
-				int nValue = nCurrentHeight - nLineHeight + nScrool;
+				int nValue = nCurrentHeight - nLineHeight + nScroll;
 				// SetScrollPos moves only the bar. The posted WM_VSCROLL makes the control scroll,
 				// with the position in the high word of wParam.
 				SetScrollPos(richTextBox1.Handle, SB_VERT, nValue, true); 
