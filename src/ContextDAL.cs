@@ -40,8 +40,8 @@ namespace NewConceptEnglish
 
             // File name comes from the system tick count, so two calls within the same tick
             // produce the same path and the second overwrites the first.
-            String strFileFullPath = String.Format("context{0:D}.mht", KeyboardHook.Win32API.GetTickCount());
-            String strDestFilePath = strTmpDirPath + strFileFullPath;
+            String strFileName = String.Format("context{0:D}.mht", KeyboardHook.Win32API.GetTickCount());
+            String strDestFilePath = strTmpDirPath + strFileName;
 
             // 先删除tmp数据目录下的同名文件
             File.Delete(strDestFilePath);

@@ -72,13 +72,13 @@ namespace NewConceptEnglish
                 // This cast assumes every item is an IconListBoxItem. Any other item type, or an
                 // index of -1, throws here, and that row keeps only its background and focus
                 // rectangle.
-                IconListBoxItem tam = (IconListBoxItem)Items[e.Index];
-                SizeF size = g.MeasureString(tam.Text, e.Font);
+                IconListBoxItem item = (IconListBoxItem)Items[e.Index];
+                SizeF size = g.MeasureString(item.Text, e.Font);
                 if (HasIcon)
                 {
-                    if (tam.ItemImage != null)
+                    if (item.ItemImage != null)
                     {
-                        g.DrawImage(tam.ItemImage, e.Bounds.Left, e.Bounds.Top, IconWidth, IconHeight);
+                        g.DrawImage(item.ItemImage, e.Bounds.Left, e.Bounds.Top, IconWidth, IconHeight);
                     }
                     // The text is centred vertically in the row. For example, an ItemHeight of 32
                     // and a text height of 14 give a top offset of 9. The text starts to the right
@@ -86,16 +86,16 @@ namespace NewConceptEnglish
                     RectangleF rec = new RectangleF(e.Bounds.Left + IconWidth, e.Bounds.Top + (ItemHeight - size.Height) / 2,
                         e.Bounds.Width - IconWidth, size.Height);
                     using (SolidBrush brush = new SolidBrush(e.ForeColor))
-                        g.DrawString(tam.Text, e.Font, brush, rec, sf);
+                        g.DrawString(item.Text, e.Font, brush, rec, sf);
                 }
                 else
                 {
                     // ShowTip is only ever set to true, and only in the layout without icons.
-                    if (size.Width > e.Bounds.Width) tam.ShowTip = true;
+                    if (size.Width > e.Bounds.Width) item.ShowTip = true;
                     RectangleF rec = new RectangleF(e.Bounds.Left, e.Bounds.Top + (ItemHeight - size.Height) / 2,
                         e.Bounds.Width, size.Height);
                     using (SolidBrush brush = new SolidBrush(e.ForeColor))
-                        g.DrawString(tam.Text, e.Font, brush, rec, sf);
+                        g.DrawString(item.Text, e.Font, brush, rec, sf);
                 }
             }
             catch

@@ -53,7 +53,7 @@ namespace NewConceptEnglish
                 ShortPathName = ShortPathName.PadLeft(255, Convert.ToChar(" "));
                 StrTemp = StrTemp.PadLeft(127, Convert.ToChar(" "));
                 GetShortPathName(FilePath, ShortPathName, ShortPathName.Length);
-                String FileNameTemp = ShortPathName.ToString();
+                String FileNameTemp = ShortPathName;
                 // Trims the buffer and drops its last character, leaving the bare short path. An
                 // unquoted short path keeps spaces out of the MCI command.
                 FileNameTemp = GetPath(FileNameTemp);
@@ -182,7 +182,6 @@ namespace NewConceptEnglish
                 TotalLength = "";
                 TotalLength = TotalLength.PadLeft(128, Convert.ToChar(" "));
                 mciSendString("status song position", TotalLength, TotalLength.Length, 0);
-                int CurrPosition = 0;
                 try
                 {
                     if (TotalLength == "" || TotalLength.Trim() == "\\0") return 0;
@@ -193,7 +192,7 @@ namespace NewConceptEnglish
                 catch (Exception)
                 {
                 }
-                return CurrPosition;
+                return 0;
             }
             set
             {
@@ -213,10 +212,9 @@ namespace NewConceptEnglish
             {
                 // Example: "C:\a\lesson1.mp3" gives "lesson1". The path needs a dot after its last
                 // backslash, or Substring throws.
-                int IIndex1 = FilePath.LastIndexOf("\\");
-                int IIndex2 = FilePath.LastIndexOf(".");
-                string AsStr1 = FilePath.Substring(IIndex1 + 1, IIndex2 - IIndex1 - 1);
-                return AsStr1;
+                int nSlashIndex = FilePath.LastIndexOf("\\");
+                int nDotIndex = FilePath.LastIndexOf(".");
+                return FilePath.Substring(nSlashIndex + 1, nDotIndex - nSlashIndex - 1);
             }
         }
         public int Status()

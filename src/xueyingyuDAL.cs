@@ -52,7 +52,7 @@ namespace NewConceptEnglish
                 sqlitecomm.CommandText = "CREATE TABLE 'main'.'nce' ('userinfo' TEXT, 'uservalue' TEXT )";
                 sqlitecomm.ExecuteNonQuery();
             }
-            catch (SQLiteException ex)
+            catch (SQLiteException)
             {
             }
         }
@@ -88,13 +88,13 @@ namespace NewConceptEnglish
                 }
                 reader.Close();
             }
-            catch (SQLiteException ex)
+            catch (SQLiteException)
             {
             }
-            catch (ArgumentException outerEx)
+            catch (ArgumentException)
             {
             }
-            catch (Exception outerEx)
+            catch (Exception)
             {
             }
             return strRet;
@@ -118,7 +118,7 @@ namespace NewConceptEnglish
                 }
 
             }
-            catch (SQLiteException ex)
+            catch (SQLiteException)
             {
             }
 
@@ -135,7 +135,7 @@ namespace NewConceptEnglish
                     comd.Parameters.Add(new SQLiteParameter("UserValue", strValue));
                     resultCount = comd.ExecuteNonQuery();
                 }
-                catch (SQLiteException ex)
+                catch (SQLiteException)
                 {
                 }
             }
